@@ -28,6 +28,8 @@ public class IapServer {
 		while (true) {
 			HttpListenerContext context = listener.GetContext ();
 			string request = new StreamReader (context.Request.InputStream).ReadToEnd ().Split ('\n')[0];
+			if (context.Request.Url.AbsolutePath != "/iap.php")
+				context.Response.StatusCode = 404;
 			byte[] reply = Encoding.UTF8.GetBytes (Answer (request));
 			context.Response.OutputStream.Write (reply, 0, reply.Length);
 			context.Response.Close ();
