@@ -13,7 +13,8 @@ public class GameManager : MonoBehaviour {
 	public string serverURL = "http://localhost:8099/";
 	public string postMessage = string.Empty;
 
-	private static GUISkin guiSkin;
+	// The game's skin is art: a blank one stands for it.
+	private static GUISkin guiSkin = new GUISkin ();
 	private int playerShadowCrystals = 0;
 
 	void Awake () {
@@ -57,10 +58,7 @@ public class GameManager : MonoBehaviour {
 		return Screen.width >= 960 ? 2 : 1;
 	}
 
-	// The game's skin is art: a blank one stands for it.
 	public static GUISkin GetGUISkin () {
-		if (guiSkin == null)
-			guiSkin = new GUISkin ();
 		GUI.skin = guiSkin;
 		return guiSkin;
 	}
