@@ -38,6 +38,8 @@ public class PackManager {
 					price = int.Parse (dataSplit [3]);
 				} catch(Exception e) {
 					Debug.LogError("ERROR: File PackManager - Class PackageDeck -\n" + e.Message);
+					// A record that fails to parse keeps id 0, and SetListPack leaves it out.
+					id = 0;
 				}
 			}
 		}
@@ -81,7 +83,8 @@ public class PackManager {
 			string[] dataSplit = str.Split ("###".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
 			for (int i = 0; i < dataSplit.Length; i++) {
 				PackageDeck pack = new PackageDeck(dataSplit[i]);
-				listPack.Add(pack);
+				if (pack.Id != 0)
+					listPack.Add(pack);
 			}
 		}
 
