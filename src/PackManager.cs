@@ -117,7 +117,7 @@ public class PackManager {
 	public PackageDeck packDeck = new PackageDeck();
 	
 	private bool blockedInput = false;
-	private bool isDrugged = false;
+	private bool isDragged = false;
 
 	public PackManager(GameObject _gameObject) {
 		gameObject = _gameObject;
@@ -149,16 +149,16 @@ public class PackManager {
 					{
 						int c1 = 0;
 						
-						GameObject objCard1 = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("BasicCard"));
-						BasicCard cardScript1 = objCard1.GetComponent<BasicCard>();
+						GameObject objCard = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("BasicCard"));
+						BasicCard cardScript = objCard.GetComponent<BasicCard>();
 						
 						// With c1 at 0, x from 0 to 3 gives columns at 60, 20, -20 and -60. z from
 						// 1 to 3 gives rows at -60, 0 and 60.
-						objCard1.gameObject.transform.position = new Vector3(60 - x * 40 - c1 * 2, 1 - c1 * 1, -120 + z * 60 - c1 * 2);
-						cardScript1 = objCard1.GetComponent<BasicCard>();
-						cardScript1.SetCard(id);
-						cardScript1.SetManager(gameObject);
-						cards.Add(objCard1);
+						objCard.gameObject.transform.position = new Vector3(60 - x * 40 - c1 * 2, 1 - c1 * 1, -120 + z * 60 - c1 * 2);
+						cardScript = objCard.GetComponent<BasicCard>();
+						cardScript.SetCard(id);
+						cardScript.SetManager(gameObject);
+						cards.Add(objCard);
 						
 						id ++;
 						
@@ -177,15 +177,15 @@ public class PackManager {
 					{
 						int c1 = 0;
 						
-						GameObject objCard1 = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("BasicCard"));
-						BasicCard cardScript1 = objCard1.GetComponent<BasicCard>();
+						GameObject objCard = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("BasicCard"));
+						BasicCard cardScript = objCard.GetComponent<BasicCard>();
 						
 						// Server pages sit 10 units lower in z than page 0.
-						objCard1.gameObject.transform.position = new Vector3(60 - x * 40 - c1 * 2, 1 - c1 * 1, -130 + z * 60 - c1 * 2);
-						cardScript1 = objCard1.GetComponent<BasicCard>();
-						cardScript1.SetCard(packDeck.GetListPack()[id].Id, packDeck.GetListPack()[id].Image);
-						cardScript1.SetManager(gameObject);
-						cards.Add(objCard1);
+						objCard.gameObject.transform.position = new Vector3(60 - x * 40 - c1 * 2, 1 - c1 * 1, -130 + z * 60 - c1 * 2);
+						cardScript = objCard.GetComponent<BasicCard>();
+						cardScript.SetCard(packDeck.GetListPack()[id].Id, packDeck.GetListPack()[id].Image);
+						cardScript.SetManager(gameObject);
+						cards.Add(objCard);
 						
 						id ++;
 						
@@ -277,9 +277,9 @@ public class PackManager {
 		// The price panel appears only while a card is zoomed, its tween has finished, and it has
 		// left its slot position.
 		if (blockedInput && clickedLastCard != null && !sTween.IsMoving(clickedLastCard) && clickedLastCard.transform.position != firstPosition) {
-			float offsetY = 34;
+			float offsetX = 34;
 			Vector3 posBuyButton = clickedLastCard.transform.position;
-			posBuyButton.x -= offsetY / 2;
+			posBuyButton.x -= offsetX / 2;
 
 			Vector3 screenPointBuyButton = Camera.mainCamera.WorldToScreenPoint(posBuyButton);
 			Rect rectArea = new Rect (screenPointBuyButton.x, 0, Screen.width - screenPointBuyButton.x, Screen.height);
@@ -415,12 +415,12 @@ public class PackManager {
 			}
 			// This is a zero-size rect at the current layout position, shifted left so the crystal
 			// icon sits inside the buy button.
-			Rect iconClucks = GUILayoutUtility.GetRect (0, 0);
-			iconClucks.x -= 49 * scale;
-			iconClucks.y += 15 * scale;
-			iconClucks.width = 16 * scale;
-			iconClucks.height = 16 * scale;
-			GUI.DrawTexture (iconClucks, Merchant.Instance.shadowCrystalTexture);
+			Rect iconCrystal = GUILayoutUtility.GetRect (0, 0);
+			iconCrystal.x -= 49 * scale;
+			iconCrystal.y += 15 * scale;
+			iconCrystal.width = 16 * scale;
+			iconCrystal.height = 16 * scale;
+			GUI.DrawTexture (iconCrystal, Merchant.Instance.shadowCrystalTexture);
 			GUI.skin.button.alignment = oldAlign;
 			GUILayout.FlexibleSpace ();
 			GUILayout.EndHorizontal ();
@@ -473,7 +473,7 @@ public class PackManager {
 	public void OnMouseUp(GameObject card)
 	{
 		// The input lock, a drag, or an open crystal offer each stop a click from zooming a card.
-		if (!blockedInput && !isDrugged && !Merchant.showingBuyCrystals)
+		if (!blockedInput && !isDragged && !Merchant.showingBuyCrystals)
 		{
 			if (!sTween.IsMoving(card)) {
 				int cardId = card.gameObject.GetComponent<BasicCard>().cardNumberAndSet;
@@ -508,12 +508,12 @@ public class PackManager {
 				blockedInput = false;
 			}
 		}
-		else if (!blockedInput && isDrugged) {
+		else if (!blockedInput && isDragged) {
             sTween.moveTo(card, .5f, 0, firstPosition);
 		}
 		
 		// The drag flag is cleared on every release, whichever branch ran.
-		isDrugged = false;
+		isDragged = false;
 	}
 	
 	public void OnSwipeLeft(float y)
