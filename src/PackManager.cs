@@ -147,15 +147,12 @@ public class PackManager {
 				{
 					if (id < max)
 					{
-						int c1 = 0;
-						
 						GameObject objCard = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("BasicCard"));
 						BasicCard cardScript = objCard.GetComponent<BasicCard>();
 						
-						// With c1 at 0, x from 0 to 3 gives columns at 60, 20, -20 and -60. z from
+						// x from 0 to 3 gives columns at 60, 20, -20 and -60. z from
 						// 1 to 3 gives rows at -60, 0 and 60.
-						objCard.gameObject.transform.position = new Vector3(60 - x * 40 - c1 * 2, 1 - c1 * 1, -120 + z * 60 - c1 * 2);
-						cardScript = objCard.GetComponent<BasicCard>();
+						objCard.transform.position = new Vector3(60 - x * 40, 1, -120 + z * 60);
 						cardScript.SetCard(id);
 						cardScript.SetManager(gameObject);
 						cards.Add(objCard);
@@ -175,14 +172,11 @@ public class PackManager {
 				{
 					if (id < max)
 					{
-						int c1 = 0;
-						
 						GameObject objCard = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("BasicCard"));
 						BasicCard cardScript = objCard.GetComponent<BasicCard>();
 						
 						// Server pages sit 10 units lower in z than page 0.
-						objCard.gameObject.transform.position = new Vector3(60 - x * 40 - c1 * 2, 1 - c1 * 1, -130 + z * 60 - c1 * 2);
-						cardScript = objCard.GetComponent<BasicCard>();
+						objCard.transform.position = new Vector3(60 - x * 40, 1, -130 + z * 60);
 						cardScript.SetCard(packDeck.GetListPack()[id].Id, packDeck.GetListPack()[id].Image);
 						cardScript.SetManager(gameObject);
 						cards.Add(objCard);
@@ -284,7 +278,7 @@ public class PackManager {
 			Vector3 screenPointBuyButton = Camera.mainCamera.WorldToScreenPoint(posBuyButton);
 			Rect rectArea = new Rect (screenPointBuyButton.x, 0, Screen.width - screenPointBuyButton.x, Screen.height);
 
-			int cardId = clickedLastCard.gameObject.GetComponent<BasicCard>().cardNumberAndSet;
+			int cardId = clickedLastCard.GetComponent<BasicCard>().cardNumberAndSet;
 
 			string posDescription = string.Empty;
 			// The built-in tiles all use 100. A server pack takes its own price from the list
@@ -476,7 +470,7 @@ public class PackManager {
 		if (!blockedInput && !isDragged && !Merchant.showingBuyCrystals)
 		{
 			if (!sTween.IsMoving(card)) {
-				int cardId = card.gameObject.GetComponent<BasicCard>().cardNumberAndSet;
+				int cardId = card.GetComponent<BasicCard>().cardNumberAndSet;
 				// Tile 511 opens the crystal offer instead of zooming.
 				if (cardId == 511) {
 					Merchant.showingBuyCrystals = true;

@@ -124,10 +124,6 @@ namespace UnityEngine {
 			Engine.scene.Add (this);
 		}
 
-		public GameObject gameObject {
-			get { return this; }
-		}
-
 		public T GetComponent<T> () where T : Component {
 			foreach (Component component in components)
 				if (component is T)
