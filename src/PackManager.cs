@@ -221,10 +221,6 @@ public class PackManager {
 			btnRight.height = btnLeft.height;
 			btnRight.y = btnLeft.y;
 		}
-		
-		GUIStyle gUIStyle = new GUIStyle();
-		gUIStyle.stretchHeight = true;
-		gUIStyle.stretchWidth = true;
 
 		// With 24 packs this gives 1, and the increment below makes it 2. With 13 packs it gives
 		// 1, then 2. With 0 packs it gives -1 and there is no increment, so page 0 shows no right

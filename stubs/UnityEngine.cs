@@ -243,7 +243,6 @@ namespace UnityEngine {
 
 	public class GUIStyle {
 		public TextAnchor alignment;
-		public bool stretchWidth, stretchHeight;
 
 		public static implicit operator GUIStyle (string styleName) {
 			return new GUIStyle ();
